@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace MousePlus.Script
+{
+    /// <summary>
+    /// A built-in of Pet.BaseLoad: Data is its "Type,Method", Param its parameter.
+    /// </summary>
+    public class ScriptBase : ScriptCell
+    {
+        private readonly Dictionary<string, string[]> presets = new Dictionary<string, string[]>();
+        private readonly ComboBox list;
+        private readonly TextBox data = new TextBox() { ReadOnly = true };
+        private readonly TextBox param = new TextBox();
+
+        public ScriptBase() : base("内置功能")
+        {
+            Pet.BaseLoad(presets);
+            list = AddList(presets.Keys, 160, name =>
+            {
+                data.Text = presets[name][0];
+                param.Text = presets[name].Length > 1 ? presets[name][1] : "";
+            });
+            Add(data, 260);
+            Add(new Label() { Text = "参数" }, 40);
+            Add(param, 200);
+        }
+
+        public override string Data
+        {
+            get => data.Text;
+            set
+            {
+                data.Text = value;
+                Choose(list, presets.FirstOrDefault(x => x.Value[0] == value).Key);
+            }
+        }
+
+        public override string Param
+        {
+            get => param.Text;
+            set => param.Text = value;
+        }
+    }
+}

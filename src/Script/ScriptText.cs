@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace MousePlus.Script
+{
+    /// <summary>
+    /// Text put out in the way Param names, one of Pet.TextLoad.
+    /// </summary>
+    public class ScriptText : ScriptCell
+    {
+        private readonly TextBox data = new TextBox() { Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical };
+        private readonly ComboBox param;
+
+        public ScriptText() : base("输出文本", 90)
+        {
+            var presets = new Dictionary<string, string>();
+            Pet.TextLoad(presets);
+            param = AddList(presets.Keys, 140);
+            param.SelectedIndex = 0;
+            Add(data, 600);
+        }
+
+        public override string Data
+        {
+            get => data.Text;
+            set => data.Text = value;
+        }
+
+        public override string Param
+        {
+            get => (string)param.SelectedItem;
+            set => Choose(param, value);
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MousePlus.Tests
+{
+    /// <summary>
+    /// Starts the program once, through its entry point on a UI thread of its own, where no
+    /// profile exists yet. The Windows stand-in records each call in Record.
+    /// </summary>
+    static class App
+    {
+        public static readonly string Record = Path.GetTempFileName();
+        public static readonly string Profile = Path.Combine(Path.GetDirectoryName(typeof(App).Assembly.Location), "MousePlus.json");
+        public static readonly bool ProfileBefore;
+
+        static App()
+        {
+            Environment.SetEnvironmentVariable("WIN32_STUB_LOG", Record);
+            Environment.SetEnvironmentVariable("WIN32_STUB_WINDOWS",
+                "65552|Notepad|记事本|/usr/bin/notepad.exe|4242|1|0|255|0,0,1280,1024;" +
+                "65553|Shell_TrayWnd||/usr/bin/explorer.exe|4|1|0|255|0,1000,1280,1024;" +
+                "65554|Chrome_WidgetWin_1|新标签页|/bin/sh|77|1|0|255|0,0,10,10");
+            // The test host's folder is not the program's: the profile goes beside the test build.
+            typeof(Lay).GetField("ProfilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Profile);
+            File.Delete(Profile);
+            ProfileBefore = File.Exists(Profile);
+            var thread = new Thread(() => typeof(Pet).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] })) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Wait(() => Pet.BedForm != null && Ui(() => Pet.BedForm.Visible), 20000);
+        }
+
+        public static void Ui(Action action) => Pet.LayoutForm.Invoke(action);
+
+        public static T Ui<T>(Func<T> func) => (T)Pet.LayoutForm.Invoke(func);
+
+        public static bool Wait(Func<bool> condition, int ms = 5000)
+        {
+            for (var end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; Thread.Sleep(50))
+            {
+                if (condition()) return true;
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// What the stand-in recorded since mark (a length of the record taken before).
+        /// </summary>
+        public static string Log(long mark = 0) => File.ReadAllText(Record).Substring((int)mark);
+
+        public static long Mark() => File.ReadAllText(Record).Length;
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr StubMouse(int msg, int x, int y);
+
+        /// <summary>
+        /// Raises a control's protected On... event method, as a click or a mouse button does.
+        /// </summary>
+        public static void Raise(Control control, string name, EventArgs e) =>
+            typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() == typeof(EventArgs) ? typeof(EventArgs) : e.GetType() }, null).Invoke(control, new object[] { e });
+    }
+}
