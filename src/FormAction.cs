@@ -233,7 +233,7 @@ namespace MousePlus
         public void Delete()
         {
             Lay.Base.ListAction.RemoveAll(x => x.ID == this.Old.ActionID);
-            Lay.Base.ListScript.RemoveAll(x => x.ActionID == this.Old.ID);
+            Lay.Base.ListScript.RemoveAll(x => x.ActionID == this.Old.ActionID);
 
             Lay.ProfileSave(true);
             this.Old.Dispose();

@@ -17,6 +17,7 @@ namespace MousePlus
         {
             Multiline = true,
             ReadOnly = true,
+            TabStop = false,
             BorderStyle = BorderStyle.None,
             BackColor = Color.White,
             ScrollBars = ScrollBars.Vertical,

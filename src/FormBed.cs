@@ -42,9 +42,10 @@ namespace MousePlus
             BackColor = Color.White;
             StartPosition = FormStartPosition.CenterScreen;
             ClientSize = new Size(200 + UserBed.BedSize.Width + 20 + 380, UserBed.BedSize.Height + 130);
-            var left = new Panel() { Dock = DockStyle.Left, Width = 200 };
+            // The panels start at their docked size, so the lists anchored to their bottom keep it.
+            var left = new Panel() { Dock = DockStyle.Left, Size = new Size(200, ClientSize.Height) };
             var middle = new Panel() { Dock = DockStyle.Left, Width = UserBed.BedSize.Width + 20 };
-            var right = new Panel() { Dock = DockStyle.Fill };
+            var right = new Panel() { Dock = DockStyle.Fill, Size = new Size(380, ClientSize.Height) };
             processes.Size = new Size(200, ClientSize.Height - 120);
             processes.Anchor = box.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left;
             box.Size = new Size(380, ClientSize.Height - 120);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -64,6 +65,40 @@ namespace MousePlus.Tests
         /// Raises a control's protected On... event method, as a click or a mouse button does.
         /// </summary>
         public static void Raise(Control control, string name, EventArgs e) =>
-            typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() == typeof(EventArgs) ? typeof(EventArgs) : e.GetType() }, null).Invoke(control, new object[] { e });
+            typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+
+        public static void Click(Control control) => Raise(control, "OnClick", EventArgs.Empty);
+
+        public static void RightClick(Control control) => Raise(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+
+        public static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+        /// <summary>
+        /// The first control below root, depth first, that is a T and matches.
+        /// </summary>
+        public static T Find<T>(Control root, Func<T, bool> match) where T : Control
+        {
+            foreach (Control child in root.Controls)
+            {
+                if (child is T found && match(found)) return found;
+                var below = Find(child, match);
+                if (below != null) return below;
+            }
+            return null;
+        }
+
+        public static T Open<T>() where T : Form => Ui(() => Application.OpenForms.OfType<T>().LastOrDefault());
+
+        /// <summary>
+        /// Starts what opens a modal FormAlert, then answers it with OK (or cancel).
+        /// </summary>
+        public static void Confirm(Action open, bool ok = true)
+        {
+            Pet.LayoutForm.BeginInvoke(open);
+            Assert.True(Wait(() => Open<FormAlert>() != null));
+            Ui(() => Click(Find<Controls.CellBox>(Open<FormAlert>(), x => x.Title == (ok ? "确定" : "取消"))));
+            Wait(() => Open<FormAlert>() == null);
+        }
     }
 }

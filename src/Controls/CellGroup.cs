@@ -12,7 +12,7 @@ namespace MousePlus.Controls
     {
         private readonly Label label = new Label() { Location = new Point(5, 8), AutoSize = true };
         private readonly CellBox add = new CellBox() { Title = "添加动作", Size = new Size(100, 32) };
-        private readonly FlowLayoutPanel panel = new FlowLayoutPanel() { Location = new Point(0, 40), AutoSize = true };
+        private readonly FlowLayoutPanel panel = new FlowLayoutPanel() { Location = new Point(0, 40), AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
 
         public long ID { get; set; }
 

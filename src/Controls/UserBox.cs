@@ -18,7 +18,7 @@ namespace MousePlus.Controls
 
         public int ScrollValue
         {
-            get => VerticalScroll.Value;
+            get => -AutoScrollPosition.Y;
             set => AutoScrollPosition = new Point(0, value);
         }
 
