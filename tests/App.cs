@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -25,7 +26,7 @@ namespace MousePlus.Tests
         {
             Environment.SetEnvironmentVariable("WIN32_STUB_LOG", Record);
             Environment.SetEnvironmentVariable("WIN32_STUB_WINDOWS",
-                "65552|Notepad|记事本|/usr/bin/notepad.exe|4242|1|0|255|0,0,1280,1024;" +
+                "65552|Notepad|记事本|/usr/bin/notepad.exe|4242|1|0|255|100,100,1280,1024;" +
                 "65553|Shell_TrayWnd||/usr/bin/explorer.exe|4|1|0|255|0,1000,1280,1024;" +
                 "65554|Chrome_WidgetWin_1|新标签页|/bin/sh|77|1|0|255|0,0,10,10");
             // The test host's folder is not the program's: the profile goes beside the test build.
@@ -34,13 +35,28 @@ namespace MousePlus.Tests
             ProfileBefore = File.Exists(Profile);
             var thread = new Thread(() => typeof(Pet).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] })) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
+            using (ExecutionContext.SuppressFlow())
+            {
+                thread.Start();
+            }
+            // Pet is first touched by the UI thread, so its tray icon and the UI's context live there.
+            Wait(() => File.Exists(Profile), 20000);
             Wait(() => Pet.BedForm != null && Ui(() => Pet.BedForm.Visible), 20000);
         }
 
-        public static void Ui(Action action) => Pet.LayoutForm.Invoke(action);
+        /// <summary>
+        /// Runs on the UI thread in its own context, as its message loop does: the test's
+        /// context does not flow there.
+        /// </summary>
+        public static T Ui<T>(Func<T> func)
+        {
+            using (ExecutionContext.SuppressFlow())
+            {
+                return (T)Pet.LayoutForm.Invoke(func);
+            }
+        }
 
-        public static T Ui<T>(Func<T> func) => (T)Pet.LayoutForm.Invoke(func);
+        public static void Ui(Action action) => Ui(() => { action(); return 0; });
 
         public static bool Wait(Func<bool> condition, int ms = 5000)
         {
@@ -60,6 +76,16 @@ namespace MousePlus.Tests
 
         [DllImport("user32.dll")]
         public static extern IntPtr StubMouse(int msg, int x, int y);
+
+        /// <summary>
+        /// Plays one mouse message at the point, with the cursor there, on the UI thread as the
+        /// hook runs on Windows; true when the hook swallowed it.
+        /// </summary>
+        public static bool Mouse(int msg, Point point) => Ui(() =>
+        {
+            Cursor.Position = point;
+            return StubMouse(msg, point.X, point.Y) != IntPtr.Zero;
+        });
 
         /// <summary>
         /// Raises a control's protected On... event method, as a click or a mouse button does.
@@ -95,7 +121,10 @@ namespace MousePlus.Tests
         /// </summary>
         public static void Confirm(Action open, bool ok = true)
         {
-            Pet.LayoutForm.BeginInvoke(open);
+            using (ExecutionContext.SuppressFlow())
+            {
+                Pet.LayoutForm.BeginInvoke(open);
+            }
             Assert.True(Wait(() => Open<FormAlert>() != null));
             Ui(() => Click(Find<Controls.CellBox>(Open<FormAlert>(), x => x.Title == (ok ? "确定" : "取消"))));
             Wait(() => Open<FormAlert>() == null);
