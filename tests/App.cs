@@ -8,55 +8,56 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace MousePlus.Tests
 {
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppStart>
+    {
+    }
+
     /// <summary>
     /// Starts the program once, through its entry point on a UI thread of its own, where no
-    /// profile exists yet. The Windows stand-in records each call in Record.
+    /// profile exists yet, before any test's code is compiled: Mono builds Pet's statics (its
+    /// tray icon, and with it Windows Forms' context) on the thread that compiles the first
+    /// method using them, which must be the UI thread.
+    /// </summary>
+    public class AppStart
+    {
+        public AppStart()
+        {
+            Environment.SetEnvironmentVariable("WIN32_STUB_LOG", App.Record);
+            Environment.SetEnvironmentVariable("WIN32_STUB_WINDOWS",
+                "65552|Notepad|记事本|/usr/bin/notepad.exe|4242|1|0|255|100,100,1280,1024;" +
+                "65553|Shell_TrayWnd||/usr/bin/explorer.exe|4|1|0|255|0,1000,1280,1024;" +
+                "65554|Chrome_WidgetWin_1|新标签页|/bin/sh|77|1|0|255|0,0,10,10");
+            File.Delete(App.Profile);
+            // The test host's folder is not the program's: the profile goes beside the test build.
+            var profile = App.Profile;
+            var thread = new Thread(() =>
+            {
+                typeof(Lay).GetField("ProfilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, profile);
+                typeof(Pet).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            App.Wait(() => File.Exists(profile), 20000);
+            App.Started();
+        }
+    }
+
+    /// <summary>
+    /// The Windows stand-in records each call in Record.
     /// </summary>
     static class App
     {
         public static readonly string Record = Path.GetTempFileName();
         public static readonly string Profile = Path.Combine(Path.GetDirectoryName(typeof(App).Assembly.Location), "MousePlus.json");
-        public static readonly bool ProfileBefore;
 
-        static App()
-        {
-            Environment.SetEnvironmentVariable("WIN32_STUB_LOG", Record);
-            Environment.SetEnvironmentVariable("WIN32_STUB_WINDOWS",
-                "65552|Notepad|记事本|/usr/bin/notepad.exe|4242|1|0|255|100,100,1280,1024;" +
-                "65553|Shell_TrayWnd||/usr/bin/explorer.exe|4|1|0|255|0,1000,1280,1024;" +
-                "65554|Chrome_WidgetWin_1|新标签页|/bin/sh|77|1|0|255|0,0,10,10");
-            // The test host's folder is not the program's: the profile goes beside the test build.
-            typeof(Lay).GetField("ProfilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Profile);
-            File.Delete(Profile);
-            ProfileBefore = File.Exists(Profile);
-            var thread = new Thread(() => typeof(Pet).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] })) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            using (ExecutionContext.SuppressFlow())
-            {
-                thread.Start();
-            }
-            // Pet is first touched by the UI thread, so its tray icon and the UI's context live there.
-            Wait(() => File.Exists(Profile), 20000);
-            Wait(() => Pet.BedForm != null && Ui(() => Pet.BedForm.Visible), 20000);
-        }
+        public static void Started() => Wait(() => Pet.BedForm != null && Ui(() => Pet.BedForm.Visible), 20000);
 
-        /// <summary>
-        /// Runs on the UI thread in its own context, as its message loop does: the test's
-        /// context does not flow there.
-        /// </summary>
-        public static T Ui<T>(Func<T> func)
-        {
-            using (ExecutionContext.SuppressFlow())
-            {
-                return (T)Pet.LayoutForm.Invoke(func);
-            }
-        }
+        public static void Ui(Action action) => Pet.LayoutForm.Invoke(action);
 
-        public static void Ui(Action action) => Ui(() => { action(); return 0; });
+        public static T Ui<T>(Func<T> func) => (T)Pet.LayoutForm.Invoke(func);
 
         public static bool Wait(Func<bool> condition, int ms = 5000)
         {
@@ -121,10 +122,7 @@ namespace MousePlus.Tests
         /// </summary>
         public static void Confirm(Action open, bool ok = true)
         {
-            using (ExecutionContext.SuppressFlow())
-            {
-                Pet.LayoutForm.BeginInvoke(open);
-            }
+            Pet.LayoutForm.BeginInvoke(open);
             Assert.True(Wait(() => Open<FormAlert>() != null));
             Ui(() => Click(Find<Controls.CellBox>(Open<FormAlert>(), x => x.Title == (ok ? "确定" : "取消"))));
             Wait(() => Open<FormAlert>() == null);

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace MousePlus.Tests
 {
+    [Collection("App")]
     public class EditorTest
     {
         static CellGroup Group(string title) => App.Find<CellGroup>(Pet.BedForm.GetUserBox(), x => x.Title == title);

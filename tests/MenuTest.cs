@@ -8,6 +8,7 @@ using Xunit;
 
 namespace MousePlus.Tests
 {
+    [Collection("App")]
     public class MenuTest : IDisposable
     {
         const int Move = 0x200, RightDown = 0x204, RightUp = 0x205, MiddleDown = 0x207, MiddleUp = 0x208;

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace MousePlus.Tests
 {
+    [Collection("App")]
     public class ScriptTest
     {
         static readonly string[] Palette = { "组合键", "输出文本", "等待毫秒", "运行", "内置功能", "网络请求", "窗口操作", "Cmd命令" };

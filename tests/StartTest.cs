@@ -5,12 +5,12 @@ using Xunit;
 
 namespace MousePlus.Tests
 {
+    [Collection("App")]
     public class StartTest
     {
         [Fact]
         public void FirstStartWritesTheDefaultProfileHooksTheMouseAndRegistersBothHotkeys()
         {
-            Assert.False(App.ProfileBefore);
             Assert.True(File.Exists(App.Profile));
             Assert.True(Lay.BoolHelp);
             Assert.Equal("mouseplus.exe", Lay.Base.Config.BaseName);
