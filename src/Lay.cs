@@ -68,8 +68,8 @@ namespace MousePlus
             double send = 0, received = 0;
             foreach (var network in networkAdapterArray)
             {
-                send += network.GetIPStatistics().BytesSent;
-                received += network.GetIPStatistics().BytesReceived;
+                send += network.GetIPv4Statistics().BytesSent;
+                received += network.GetIPv4Statistics().BytesReceived;
             }
             // On the first tick both totals are still zero, so the difference would be all bytes
             // counted since the adapters started; show 0K/s instead.

@@ -91,12 +91,12 @@ namespace MousePlus.Tests
         /// <summary>
         /// Raises a control's protected On... event method, as a click or a mouse button does.
         /// </summary>
-        public static void Raise(Control control, string name, EventArgs e) =>
-            typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+        public static void Raise(object target, string name, EventArgs e) =>
+            target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(target, new object[] { e });
 
         public static void Click(Control control) => Raise(control, "OnClick", EventArgs.Empty);
 
-        public static void RightClick(Control control) => Raise(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+        public static void RightClick(object target) => Raise(target, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
 
         public static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);

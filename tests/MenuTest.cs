@@ -125,6 +125,7 @@ namespace MousePlus.Tests
         public void HotkeysOpenTheDefaultAndTheForegroundProcessLayoutsAtTheCursor()
         {
             NotepadLayout();
+            Tool.SetActiveWindow((IntPtr)65552);
             var wndProc = typeof(FormLayout).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             foreach (var (id, process) in new[] { (200, "mouseplus.exe"), (100, "notepad.exe") })
             {
