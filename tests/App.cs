@@ -29,7 +29,8 @@ namespace MousePlus.Tests
             Environment.SetEnvironmentVariable("WIN32_STUB_WINDOWS",
                 "65552|Notepad|记事本|/usr/bin/notepad.exe|4242|1|0|255|100,100,1280,1024;" +
                 "65553|Shell_TrayWnd||/usr/bin/explorer.exe|4|1|0|255|0,1000,1280,1024;" +
-                "65554|Chrome_WidgetWin_1|新标签页|/bin/sh|77|1|0|255|0,0,10,10");
+                "65554|Chrome_WidgetWin_1|新标签页|/bin/sh|77|1|0|255|0,0,10,10;" +
+                "65555|Dialog|对话框|/bin/ls|88|1|0|255|0,0,5,5");
             File.Delete(App.Profile);
             // The test host's folder is not the program's: the profile goes beside the test build.
             var profile = App.Profile;
