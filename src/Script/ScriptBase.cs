@@ -11,12 +11,12 @@ namespace MousePlus.Script
     {
         private readonly Dictionary<string, string[]> presets = new Dictionary<string, string[]>();
         private readonly ComboBox list;
-        private readonly TextBox data = new TextBox() { ReadOnly = true };
         private readonly TextBox param = new TextBox();
 
         public ScriptBase() : base("内置功能")
         {
             Pet.BaseLoad(presets);
+            data.ReadOnly = true;
             list = AddList(presets.Keys, 160, name =>
             {
                 data.Text = presets[name][0];
@@ -32,7 +32,7 @@ namespace MousePlus.Script
             get => data.Text;
             set
             {
-                data.Text = value;
+                base.Data = value;
                 Choose(list, presets.FirstOrDefault(x => x.Value[0] == value).Key);
             }
         }

@@ -14,7 +14,17 @@ namespace MousePlus.Script
     {
         private int left = 10;
 
-        public virtual string Data { get; set; }
+        /// <summary>
+        /// Every step has a box for its Data; the multi-line ones set Multiline before adding it.
+        /// </summary>
+        protected readonly TextBox data = new TextBox() { AcceptsReturn = true, ScrollBars = ScrollBars.Vertical };
+
+        public virtual string Data
+        {
+            get => data.Text;
+            set => data.Text = value;
+        }
+
         public virtual string Param { get; set; }
 
         protected ScriptCell(string title, int height = 44)

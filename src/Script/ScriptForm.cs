@@ -10,7 +10,6 @@ namespace MousePlus.Script
     public class ScriptForm : ScriptCell
     {
         private readonly ComboBox way;
-        private readonly TextBox data = new TextBox();
         private readonly TextBox param = new TextBox();
 
         public ScriptForm() : base("窗口操作")
@@ -29,12 +28,6 @@ namespace MousePlus.Script
         {
             get => (string)way.SelectedItem;
             set => Choose(way, value);
-        }
-
-        public override string Data
-        {
-            get => data.Text;
-            set => data.Text = value;
         }
 
         public override string Param

@@ -9,8 +9,6 @@ namespace MousePlus.Script
     /// </summary>
     public class ScriptKey : ScriptCell
     {
-        private readonly TextBox data = new TextBox();
-
         public ScriptKey() : base("组合键")
         {
             var presets = new Dictionary<string, Keys[]>();
@@ -30,12 +28,6 @@ namespace MousePlus.Script
                 }
                 data.Text = string.Join("+", keys);
             };
-        }
-
-        public override string Data
-        {
-            get => data.Text;
-            set => data.Text = value;
         }
     }
 }

@@ -8,7 +8,6 @@ namespace MousePlus.Script
     /// </summary>
     public class ScriptRun : ScriptCell
     {
-        private readonly TextBox data = new TextBox();
         private readonly TextBox param = new TextBox();
 
         public ScriptRun() : base("运行")
@@ -24,12 +23,6 @@ namespace MousePlus.Script
             Add(data, 320);
             Add(new Label() { Text = "参数" }, 40);
             Add(param, 220);
-        }
-
-        public override string Data
-        {
-            get => data.Text;
-            set => data.Text = value;
         }
 
         public override string Param

@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 
 namespace MousePlus.Script
 {
@@ -7,17 +6,10 @@ namespace MousePlus.Script
     /// </summary>
     public class ScriptSleep : ScriptCell
     {
-        private readonly TextBox data = new TextBox() { Text = "1000" };
-
         public ScriptSleep() : base("等待毫秒")
         {
+            data.Text = "1000";
             Add(data, 160);
-        }
-
-        public override string Data
-        {
-            get => data.Text;
-            set => data.Text = value;
         }
     }
 }

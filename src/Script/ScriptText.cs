@@ -8,7 +8,6 @@ namespace MousePlus.Script
     /// </summary>
     public class ScriptText : ScriptCell
     {
-        private readonly TextBox data = new TextBox() { Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical };
         private readonly ComboBox param;
 
         public ScriptText() : base("输出文本", 90)
@@ -17,13 +16,8 @@ namespace MousePlus.Script
             Pet.TextLoad(presets);
             param = AddList(presets.Keys, 140);
             param.SelectedIndex = 0;
+            data.Multiline = true;
             Add(data, 600);
-        }
-
-        public override string Data
-        {
-            get => data.Text;
-            set => data.Text = value;
         }
 
         public override string Param

@@ -8,7 +8,6 @@ namespace MousePlus.Script
     /// </summary>
     public class ScriptUrl : ScriptCell
     {
-        private readonly TextBox data = new TextBox();
         private readonly ComboBox param;
 
         public ScriptUrl() : base("网络请求")
@@ -18,12 +17,6 @@ namespace MousePlus.Script
             param = AddList(presets.Keys, 160);
             param.SelectedIndex = 0;
             Add(data, 560);
-        }
-
-        public override string Data
-        {
-            get => data.Text;
-            set => data.Text = value;
         }
 
         public override string Param
