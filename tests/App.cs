@@ -116,6 +116,8 @@ namespace MousePlus.Tests
             return null;
         }
 
+        public static bool Tipped(string text) => Wait(() => Ui(() => Application.OpenForms.OfType<Tip>().Any(x => Field<Label>(x, "label").Text == text)));
+
         public static T Open<T>() where T : Form => Ui(() => Application.OpenForms.OfType<T>().LastOrDefault());
 
         /// <summary>

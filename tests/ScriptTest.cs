@@ -84,7 +84,7 @@ namespace MousePlus.Tests
             App.Ui(() => App.Click(App.Field<CellBox>(form, "cellBox3")));
             Assert.False(App.Wait(() => App.Log(mark).Contains("keybd_event 65 0 0"), 1500));
             Assert.True(App.Wait(() => App.Log(mark).Contains("keybd_event 17 0 0\nkeybd_event 65 0 0\nkeybd_event 65 0 2\nkeybd_event 17 0 2")));
-            Assert.True(App.Wait(() => App.Open<Tip>() != null));
+            Assert.True(App.Tipped("执行结束"));
 
             App.Ui(() => App.Click(App.Field<CellBox>(form, "cellBox1")));
             var stored = Lay.GetScript(Lay.GetActionID("全选", Lay.GetGroupID("常用"))).Single();

@@ -46,8 +46,6 @@ namespace MousePlus.Tests
             });
         }
 
-        static bool Tipped(string text) => App.Wait(() => App.Ui(() => Application.OpenForms.OfType<Tip>().Any(x => App.Field<Label>(x, "label").Text == text)));
-
         static string Serve()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -80,7 +78,7 @@ namespace MousePlus.Tests
             Assert.Matches("SetClipboardData 13 粘贴\n(.*\n)*keybd_event 17 0 0\nkeybd_event 86 0 0", log);
             Assert.Contains("SendInput 2 k:0:97:4 k:0:97:6\nSendInput 2 k:0:98:4 k:0:98:6\nSendInput 2 k:13:0:0 k:13:0:2\nSendInput 2 k:0:99:4 k:0:99:6", log);
             Assert.StartsWith("看这里|", Alert("提示"));
-            Assert.True(Tipped("飘过"));
+            Assert.True(App.Tipped("飘过"));
         }
 
         [Fact]
@@ -144,7 +142,7 @@ namespace MousePlus.Tests
             Assert.DoesNotContain("keybd_event 86", log);
             Run(Step("ScriptUrl", url + "?q=3", "弹窗显示"), Step("ScriptUrl", url + "?q=4", "悬浮显示"));
             Assert.Equal("?q=3\n二|220x600", Alert("提示"));
-            Assert.True(Tipped("?q=4\n二"));
+            Assert.True(App.Tipped("?q=4\n二"));
 
             var file = Path.Combine(Dir, "download.txt");
             var progress = new List<long>();

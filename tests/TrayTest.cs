@@ -119,7 +119,7 @@ namespace MousePlus.Tests
         {
             await Task.Run(() => Pet.Alert("来自线程"));
             await Task.Run(() => Tip.ShowWarning("注意"));
-            Assert.True(App.Wait(() => App.Open<Tip>() != null));
+            Assert.True(App.Tipped("注意"));
             var alert = App.Open<FormAlert>();
             Assert.Equal("来自线程", alert.Data);
             App.Ui(() => App.Click(App.Find<CellBox>(alert, x => x.Title == "确定")));
