@@ -130,8 +130,8 @@ namespace MousePlus
                     // Only a confirmed alert deletes. Declining leaves both dialogs open.
                     if (state)
                     {
-                        this.Delete();
                         form.Close();
+                        this.Delete();
                     }
                 };
                 alert.ShowDialog();

@@ -92,10 +92,12 @@ namespace MousePlus.Tests
             Lay.Base.ListScript.Add(new ClassScript() { ActionID = id, Style = "ScriptSleep", Data = "1" });
             App.Ui(() => Pet.BedForm.ProcessSelect("mouseplus.exe"));
             App.Ui(() => Pet.BedForm.GetUserBed().Drop(Box(Group("常用"), "待删"), new Point(50, 50)));
-            var form = App.Ui(() => new FormAction() { Old = Box(Pet.BedForm.GetUserBed(), "待删") });
-            App.Ui(() => form.Show());
+            Pet.LayoutForm.BeginInvoke((MethodInvoker)(() => App.RightClick(Box(Pet.BedForm.GetUserBed(), "待删"))));
+            Assert.True(App.Wait(() => App.Open<FormAction>() != null));
+            var form = App.Open<FormAction>();
             Assert.NotEqual(id, form.Old.ID);
             App.Confirm(() => App.Click(App.Field<CellBox>(form, "cellBox2")));
+            Assert.True(App.Wait(() => App.Open<FormAction>() == null));
             Assert.DoesNotContain(Lay.Base.ListAction, x => x.ID == id);
             Assert.DoesNotContain(Lay.Base.ListScript, x => x.ActionID == id);
             Assert.Null(App.Ui(() => Box(Pet.BedForm.GetUserBed(), "待删")));
