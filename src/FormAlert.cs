@@ -50,8 +50,6 @@ namespace MousePlus
             var bottom = new Panel() { Dock = DockStyle.Bottom, Height = 56 };
             ok.Location = new Point(bottom.Width - 90, 8);
             cancel.Location = new Point(bottom.Width - 180, 8);
-            ok.ColorBack = cancel.ColorBack = Pet.ColorBack;
-            ok.ColorBorder = cancel.ColorBorder = Pet.ColorBorder;
             bottom.Controls.Add(ok);
             bottom.Controls.Add(cancel);
             Controls.Add(text);

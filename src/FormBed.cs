@@ -53,11 +53,6 @@ namespace MousePlus
             middle.Controls.AddRange(new Control[] { caption, bed });
             right.Controls.AddRange(new Control[] { groupText, groupAdd, box });
             Controls.AddRange(new Control[] { right, middle, left });
-            foreach (var cell in new[] { processAdd, groupAdd })
-            {
-                cell.ColorBack = Pet.ColorBack;
-                cell.ColorBorder = Pet.ColorBorder;
-            }
             processAdd.Click += (s, e) => ProcessAdd(processText.Value, Pet.Import());
             groupAdd.Click += (s, e) => GroupAdd(groupText.Value);
             FormClosing += Pet.Form_FormClosing;

@@ -22,8 +22,6 @@ namespace MousePlus
             foreach (var cell in new[] { open, disable, exit })
             {
                 cell.Size = new Size(120, 40);
-                cell.ColorBack = Pet.ColorBack;
-                cell.ColorBorder = Pet.ColorBorder;
                 Controls.Add(cell);
             }
             open.Click += (s, e) =>

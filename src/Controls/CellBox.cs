@@ -10,8 +10,9 @@ namespace MousePlus.Controls
     {
         private string title;
         private string letter;
-        private Color colorBack = Color.SkyBlue;
-        private Color colorBorder = Color.DeepSkyBlue;
+        // A box takes the profile's colours when it is made.
+        private Color colorBack = Pet.ColorBack;
+        private Color colorBorder = Pet.ColorBorder;
         private bool hover = false;
         private Point pressPoint;
 

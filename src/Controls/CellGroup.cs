@@ -27,8 +27,6 @@ namespace MousePlus.Controls
             AutoSize = true;
             BackColor = Color.WhiteSmoke;
             Margin = new Padding(5);
-            add.ColorBack = Pet.ColorBack;
-            add.ColorBorder = Pet.ColorBorder;
             Controls.Add(label);
             Controls.Add(add);
             Controls.Add(panel);
@@ -62,8 +60,6 @@ namespace MousePlus.Controls
                 Group = Title,
                 ActionID = action.ID,
                 ID = action.ID,
-                ColorBack = Pet.ColorBack,
-                ColorBorder = Pet.ColorBorder,
                 Margin = new Padding(5),
             };
             box.EditLoad();

@@ -26,8 +26,6 @@ namespace MousePlus.Controls
                     Title = title,
                     Size = new Size(110, 40),
                     Margin = new Padding(10, 10, 0, 0),
-                    ColorBack = Pet.ColorBack,
-                    ColorBorder = Pet.ColorBorder,
                 };
                 button.Click += (s, e) => Pet.AddBox(script, button, out _);
                 button.MouseMove += (s, e) =>

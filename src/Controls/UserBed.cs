@@ -49,8 +49,6 @@ namespace MousePlus.Controls
                     ActionID = item.ActionID,
                     ID = item.ID,
                     Location = item.Location,
-                    ColorBack = Pet.ColorBack,
-                    ColorBorder = Pet.ColorBorder,
                 };
                 if (Edit)
                 {

@@ -22,8 +22,6 @@ namespace MousePlus.Script
             FormBorderStyle = FormBorderStyle.FixedToolWindow;
             StartPosition = FormStartPosition.CenterScreen;
             ClientSize = new Size(180, 80);
-            copy.ColorBack = Pet.ColorBack;
-            copy.ColorBorder = Pet.ColorBorder;
             Controls.AddRange(new Control[] { swatch, code, copy });
             timer.Tick += (s, e) =>
             {

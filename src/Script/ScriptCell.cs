@@ -38,8 +38,6 @@ namespace MousePlus.Script
             {
                 Title = "删除",
                 Bounds = new Rectangle(Width - 70, 4, 60, 34),
-                ColorBack = Pet.ColorBack,
-                ColorBorder = Pet.ColorBorder,
             };
             remove.Click += (s, e) => Dispose();
             Controls.Add(remove);
