@@ -371,7 +371,7 @@ namespace MousePlus
 
         public static void DictLoad()
         {
-            ClassConfig temp = new ClassConfig();
+            ClassConfig temp = Base.Config;
             foreach (var item in temp.GetType().GetProperties())
             {
                 var t = item.PropertyType;
@@ -398,14 +398,16 @@ namespace MousePlus
         public static void DownloadFile
             (string URL, string filename, Action<long, long> CallBack = null)
         {
+            HttpWebResponse myrp = null;
+            Stream st = null, so = null;
             try
             {
 
                 HttpWebRequest Myrq = (HttpWebRequest)HttpWebRequest.Create(URL);
-                HttpWebResponse myrp = (HttpWebResponse)Myrq.GetResponse();
+                myrp = (HttpWebResponse)Myrq.GetResponse();
                 long totalBytes = myrp.ContentLength;
-                Stream st = myrp.GetResponseStream();
-                Stream so = new FileStream(filename, FileMode.Create);
+                st = myrp.GetResponseStream();
+                so = new FileStream(filename, FileMode.Create);
                 long totalDownloadedByte = 0;
                 byte[] by = new byte[1024];
                 int osize = st.Read(by, 0, (int)by.Length);
@@ -428,6 +430,12 @@ namespace MousePlus
             catch (Exception e)
             {
                 MessageBox.Show(e.Message, "异常");
+            }
+            finally
+            {
+                so?.Close();
+                st?.Close();
+                myrp?.Close();
             }
         }
 

@@ -26,7 +26,7 @@ namespace MousePlus
         #region 文件样式
         public class FileStyle
         {
-            public const string Icon = ".icon";
+            public const string Icon = ".ico";
             public const string Png = ".png";
             public const string Jpg = ".jpg";
             public const string Gif = ".gif";
@@ -153,29 +153,31 @@ namespace MousePlus
         /// <summary>
         /// Returns a 64×64 bitmap taken from an executable's icon or an image file. Returns null
         /// when the dialog is cancelled, the image cannot be loaded, or the extension matches none
-        /// of the cases. The match is case-sensitive.
+        /// of the cases. The match ignores case.
         /// </summary>
         static public Bitmap Import()
         {
-            var dialog = new OpenFileDialog() { Filter = "支持类型|" + Pet.FileStyle.GetFilter(Pet.FileStyle.Exe, Pet.FileStyle.Icon, Pet.FileStyle.Png, Pet.FileStyle.Jpg, Pet.FileStyle.Gif) };
-            if (dialog.ShowDialog() == DialogResult.OK)
+            using (var dialog = new OpenFileDialog() { Filter = "支持类型|" + Pet.FileStyle.GetFilter(Pet.FileStyle.Exe, Pet.FileStyle.Icon, Pet.FileStyle.Png, Pet.FileStyle.Jpg, Pet.FileStyle.Gif) })
             {
-                var FileName = dialog.FileName;
-                var Ext = Path.GetExtension(FileName);
-                switch (Ext)
+                if (dialog.ShowDialog() == DialogResult.OK)
                 {
-                    case Pet.FileStyle.Exe:
-                        return Tool.GetIcon(FileName, 64);
-                    case Pet.FileStyle.Icon:
-                    case Pet.FileStyle.Png:
-                    case Pet.FileStyle.Jpg:
-                    case Pet.FileStyle.Gif:
-                        var rsult = Tool.GetImage(FileName) as Bitmap;
-                        if (rsult != null)
-                        {
-                            return Tool.ResizeImage(rsult, 64, 64);
-                        }
-                        break;
+                    var FileName = dialog.FileName;
+                    var Ext = Path.GetExtension(FileName);
+                    switch (Ext.ToLower())
+                    {
+                        case Pet.FileStyle.Exe:
+                            return Tool.GetIcon(FileName, 64);
+                        case Pet.FileStyle.Icon:
+                        case Pet.FileStyle.Png:
+                        case Pet.FileStyle.Jpg:
+                        case Pet.FileStyle.Gif:
+                            var rsult = Tool.GetImage(FileName) as Bitmap;
+                            if (rsult != null)
+                            {
+                                return Tool.ResizeImage(rsult, 64, 64);
+                            }
+                            break;
+                    }
                 }
             }
             return null;
@@ -399,7 +401,7 @@ namespace MousePlus
                     Tool.SetOpacity((int)handle, 76);
                     break;
                 case "透明度80%":
-                    Tool.SetOpacity((int)handle, 50);
+                    Tool.SetOpacity((int)handle, 51);
                     break;
                 case "透明度90%":
                     Tool.SetOpacity((int)handle, 25);
@@ -433,7 +435,7 @@ namespace MousePlus
         #region 命令
         static public void CmdLoad(Dictionary<string, string[]> BaseData)
         {
-            BaseData.Add("Everything搜索", new string[] { "\"C:\\Program Files\\Everything\\Everything.exe\" -s \"{ 剪切板 }\"" });
+            BaseData.Add("Everything搜索", new string[] { "\"C:\\Program Files\\Everything\\Everything.exe\" -s \"{剪切板}\"" });
             BaseData.Add("创建文件", new string[] { "echo 我是内容>c:\\a.txt", "echo 我是内容>c:\\b.txt" });
             BaseData.Add("复制文件", new string[] { "copy c:\\a.txt c:\\a1.txt /y", "copy c:\\a.txt c:\\a2.txt /y" });
             BaseData.Add("重命名文件", new string[] { "rename c:\\a.txt a1.txt" });
@@ -701,7 +703,7 @@ namespace MousePlus
                                 UrlRun(i.Data, i.Param);
                                 break;
                             case nameof(Script.ScriptCmd):
-                                Tool.RunCmd(Tool.Splits(i.Data, Pet.LineFeed), true);
+                                Tool.RunCmd(Tool.Splits(i.Data.Replace(ClipboardName, API.GetText(13).Replace("\"", "")), Pet.LineFeed), true);
                                 break;
                             case nameof(Script.ScriptForm):
                                 FormRun(i.Data, i.Param, i.Way);

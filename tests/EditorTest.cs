@@ -1,4 +1,4 @@
-using System.Drawing;
+﻿using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -42,6 +42,23 @@ namespace MousePlus.Tests
             Assert.Equal(0, Lay.GetProcessID("editor.exe"));
             Assert.DoesNotContain("editor.exe", File.ReadAllText(App.Profile));
             Assert.Null(App.Ui(() => App.Find<Button>(Pet.BedForm, x => x.Text == "editor.exe")));
+        }
+
+        [Fact]
+        public void IconFileIsImportedAsAProcessPicture()
+        {
+            var ico = Path.Combine(Path.GetTempPath(), "picture.ICO");
+            using (var file = File.Create(ico)) Properties.Resources.Mouse.Save(file);
+            Bitmap image = null;
+            Pet.LayoutForm.BeginInvoke((MethodInvoker)(() => image = Pet.Import()));
+            Assert.True(App.Wait(() => App.Open<Form>().GetType().Name == "DialogForm"));
+            App.Ui(() =>
+            {
+                App.Find<ComboBox>(App.Open<Form>(), x => x.Text == "").Text = ico;
+                App.Find<Button>(App.Open<Form>(), x => x.Text == "Open").PerformClick();
+            });
+            Assert.True(App.Wait(() => image != null));
+            Assert.Equal(new Size(64, 64), image.Size);
         }
 
         [Fact]
