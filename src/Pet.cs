@@ -60,34 +60,34 @@ namespace MousePlus
                     // A single FormFit is reused if already open. It is placed above the cursor,
                     // centred horizontally, with its X clamped by the screen width.
                     case MouseButtons.Right:
-                        var val = 0;
+                        var left = 0;
                         foreach (Form form in Application.OpenForms)
                         {
                             if (form is FormFit)
                             {
-                                val = Cursor.Position.X - form.Width / 2;
+                                left = Cursor.Position.X - form.Width / 2;
                                 if (Cursor.Position.X > Screen.FromPoint(Cursor.Position).Bounds.Width - form.Width)
                                 {
-                                    val = Screen.FromPoint(Cursor.Position).Bounds.Width - form.Width;
+                                    left = Screen.FromPoint(Cursor.Position).Bounds.Width - form.Width;
                                 }
                                 form.TopMost = true;
                                 form.Show();
-                                form.Left = val;
+                                form.Left = left;
                                 form.Top = Cursor.Position.Y - form.Height;
                                 form.Activate();
                                 return;
                             }
                         }
-                        var dat = new FormFit() { StartPosition = FormStartPosition.Manual, TopMost = true };
-                        val = Cursor.Position.X - dat.Width / 2;
-                        if (Cursor.Position.X > Screen.FromPoint(Cursor.Position).Bounds.Width - dat.Width)
+                        var fit = new FormFit() { StartPosition = FormStartPosition.Manual, TopMost = true };
+                        left = Cursor.Position.X - fit.Width / 2;
+                        if (Cursor.Position.X > Screen.FromPoint(Cursor.Position).Bounds.Width - fit.Width)
                         {
-                            val = Screen.FromPoint(Cursor.Position).Bounds.Width - dat.Width;
+                            left = Screen.FromPoint(Cursor.Position).Bounds.Width - fit.Width;
                         }   
-                        dat.Left = val;
-                        dat.Top = Cursor.Position.Y - dat.Height;
-                        dat.Show();
-                        dat.Activate();
+                        fit.Left = left;
+                        fit.Top = Cursor.Position.Y - fit.Height;
+                        fit.Show();
+                        fit.Activate();
                         break;
                 }
             };
@@ -171,10 +171,10 @@ namespace MousePlus
                         case Pet.FileStyle.Png:
                         case Pet.FileStyle.Jpg:
                         case Pet.FileStyle.Gif:
-                            var rsult = Tool.GetImage(FileName) as Bitmap;
-                            if (rsult != null)
+                            var result = Tool.GetImage(FileName) as Bitmap;
+                            if (result != null)
                             {
-                                return Tool.ResizeImage(rsult, 64, 64);
+                                return Tool.ResizeImage(result, 64, 64);
                             }
                             break;
                     }
@@ -276,11 +276,11 @@ namespace MousePlus
         static public void AppendCopyText()
         {
             Task.Run(new Action(() => {
-                var text1 = API.GetText(13);
+                var oldText = API.GetText(13);
                 Tool.KeysLoad(Keys.ControlKey, Keys.C);
                 Thread.Sleep(SelfID);
-                var text2 = API.GetText(13);
-                API.SetText(text1 + Pet.LineFeed + text2);
+                var newText = API.GetText(13);
+                API.SetText(oldText + Pet.LineFeed + newText);
             }));
         }
         #endregion
@@ -770,11 +770,11 @@ namespace MousePlus
         /// </summary>
         static public void AddBox(Script.UserScript bed, Script.CellButton item, out Control cell)
         {
-            var text = bed.GetChildAtPoint(bed.PointToClient(Cursor.Position));
-            var inter = 99;
-            if (text != null)
+            var child = bed.GetChildAtPoint(bed.PointToClient(Cursor.Position));
+            var index = 99;
+            if (child != null)
             {
-                inter = bed.Controls.GetChildIndex(text);
+                index = bed.Controls.GetChildIndex(child);
             }
             cell = null;
             switch (item.Title)
@@ -812,7 +812,7 @@ namespace MousePlus
                     bed.Flow.Controls.Add(cell);
                     break;
             }
-            bed.Flow.Controls.SetChildIndex(cell, inter);
+            bed.Flow.Controls.SetChildIndex(cell, index);
             bed.Flow.ScrollControlIntoView(cell);
             cell.Focus();
         }
@@ -986,10 +986,10 @@ namespace MousePlus
         {
             foreach (Form form in Application.OpenForms)
             {
-                var dat = form as Script.FormColor;
-                if (dat != null)
+                var open = form as Script.FormColor;
+                if (open != null)
                 {
-                    dat.Show();
+                    open.Show();
                     return;
                 }
             }
@@ -1003,10 +1003,10 @@ namespace MousePlus
         {
             foreach (Form form in Application.OpenForms)
             {
-                var dat = form as Script.FormShadow;
-                if (dat != null)
+                var open = form as Script.FormShadow;
+                if (open != null)
                 {
-                    dat.Show();
+                    open.Show();
                     return;
                 }
             }
