@@ -1125,7 +1125,7 @@ namespace MousePlus
                 {
                     // The menu is shown once per drag. After that, further moves only matter for
                     // the Visible check.
-                    if (!LayoutForm.Visible && Tool.GetDisance(PointLast, Cursor.Position) > Limit)
+                    if (!LayoutForm.Visible && Tool.GetDistance(PointLast, Cursor.Position) > Limit)
                     {
                         LayoutForm.Left = Cursor.Position.X - LayoutForm.Width / 2;
                         LayoutForm.Top = Cursor.Position.Y - LayoutForm.Height / 2;

@@ -347,7 +347,7 @@ namespace MousePlus
             return data.Split(new[] { separator }, StringSplitOptions.None);
         }
 
-        public static double GetDisance(Point a, Point b)
+        public static double GetDistance(Point a, Point b)
         {
             return Math.Sqrt(Math.Pow(a.X - b.X, 2) + Math.Pow(a.Y - b.Y, 2));
         }

@@ -74,7 +74,7 @@ namespace MousePlus.Controls
             MouseDown += (s, e) => pressPoint = e.Location;
             MouseMove += (s, e) =>
             {
-                if (e.Button == MouseButtons.Left && Tool.GetDisance(pressPoint, e.Location) > 5)
+                if (e.Button == MouseButtons.Left && Tool.GetDistance(pressPoint, e.Location) > 5)
                 {
                     DoDragDrop(this, DragDropEffects.Move);
                 }
