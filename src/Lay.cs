@@ -240,7 +240,7 @@ namespace MousePlus
         /// </summary>
         public static void ProfileReload(string[] args)
         {
-            if (args.Contains("-s"))
+            if (args.Contains(Pet.Startup))
             {
                 Pet.StateStartup = true;
             }
@@ -307,7 +307,7 @@ namespace MousePlus
         {
             if (Base.Config?.BaseCheck ?? false)
             {
-                CellHotKey.KeyLoad(Pet.LayoutForm.Handle, 200,
+                CellHotKey.KeyLoad(Pet.LayoutForm.Handle, Pet.BaseID,
                     Base.Config.BaseCtrl,
                     Base.Config.BaseShift,
                     Base.Config.BaseAlt,
@@ -318,7 +318,7 @@ namespace MousePlus
 
             if (Base.Config?.SelfCheck ?? false)
             {
-                CellHotKey.KeyLoad(Pet.LayoutForm.Handle, 100,
+                CellHotKey.KeyLoad(Pet.LayoutForm.Handle, Pet.SelfID,
                     Base.Config.SelfCtrl,
                     Base.Config.SelfShift,
                     Base.Config.SelfAlt,

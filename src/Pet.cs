@@ -270,7 +270,7 @@ namespace MousePlus
             notify.Visible = true;
         }
         /// <summary>
-        /// The old clipboard text is read before Ctrl+C, and the code waits SelfID (100) ms for the
+        /// The old clipboard text is read before Ctrl+C, and the code waits 100 ms for the
         /// copy to land. The old and new text are then joined with a CRLF.
         /// </summary>
         static public void AppendCopyText()
@@ -278,7 +278,7 @@ namespace MousePlus
             Task.Run(new Action(() => {
                 var oldText = API.GetText(13);
                 Tool.KeysLoad(Keys.ControlKey, Keys.C);
-                Thread.Sleep(SelfID);
+                Thread.Sleep(100);
                 var newText = API.GetText(13);
                 API.SetText(oldText + Pet.LineFeed + newText);
             }));
@@ -514,9 +514,9 @@ namespace MousePlus
                     Tool.TextPaste(result, false);
                     break;
                 case "弹窗显示":
-                    // The popup grows 20 per line on a base of BaseID (200). For example, 3
+                    // The popup grows 20 per line on a base of 200. For example, 3
                     // newlines give a height of 260 at a width of 600.
-                    Alert(result, "提示", jump * 20 + BaseID, 600);
+                    Alert(result, "提示", jump * 20 + 200, 600);
                     break;
                 case "悬浮显示":
                     Tip.ShowOk(result, 4000);
