@@ -410,7 +410,7 @@ namespace MousePlus
                 so = new FileStream(filename, FileMode.Create);
                 long totalDownloadedByte = 0;
                 byte[] by = new byte[1024];
-                int osize = st.Read(by, 0, (int)by.Length);
+                int osize = st.Read(by, 0, by.Length);
                 while (osize > 0)
                 {
                     totalDownloadedByte = osize + totalDownloadedByte;
@@ -421,7 +421,7 @@ namespace MousePlus
                         CallBack(totalDownloadedByte, totalBytes);
                     }
 
-                    osize = st.Read(by, 0, (int)by.Length);
+                    osize = st.Read(by, 0, by.Length);
                 }
 
                 so.Close();

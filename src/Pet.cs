@@ -825,7 +825,7 @@ namespace MousePlus
         {
             var groupid = Lay.GetGroupID(group);
             var actionid = Lay.GetActionID(title, groupid);
-            Lay.Base.ListScript.RemoveAll(x => x.ActionID ==(long)actionid);
+            Lay.Base.ListScript.RemoveAll(x => x.ActionID ==actionid);
             for (int i = 0;i<bed.Flow.Controls.Count;i++)
             {
                 // item.Name is saved as Style and must equal the class name, because RunScript and
@@ -834,73 +834,67 @@ namespace MousePlus
                 switch (item)
                 {
                     case Script.ScriptKey o:
-                        var data1 = new ClassScript()
+                        Lay.Base.ListScript.Add(new ClassScript()
                         {
                             ActionID = actionid,
                             Index = i,
                             Style = item.Name,
                             Data = o.Data,
                             Param = o.Param,
-                        };
-                        Lay.Base.ListScript.Add(data1);
+                        });
                         break;
                     case Script.ScriptText o:
-                        var data2 = new ClassScript()
+                        Lay.Base.ListScript.Add(new ClassScript()
                         {
                             ActionID = actionid,
                             Index = i,
                             Style = item.Name,
                             Data = o.Data,
                             Param = o.Param,
-                        };
-                        Lay.Base.ListScript.Add(data2);
+                        });
                         break;
                     case Script.ScriptSleep o:
-                        var data3 = new ClassScript()
+                        Lay.Base.ListScript.Add(new ClassScript()
                         {
                             ActionID = actionid,
                             Index = i,
                             Style = item.Name,
                             Data = o.Data,
                             Param = o.Param,
-                        };
-                        Lay.Base.ListScript.Add(data3);
+                        });
                         break;
                     case Script.ScriptRun o:
-                        var data4 = new ClassScript()
+                        Lay.Base.ListScript.Add(new ClassScript()
                         {
                             ActionID = actionid,
                             Index = i,
                             Style = item.Name,
                             Data = o.Data,
                             Param = o.Param,
-                        };
-                        Lay.Base.ListScript.Add(data4);
+                        });
                         break;
                     case Script.ScriptBase o:
-                        var data5 = new ClassScript()
+                        Lay.Base.ListScript.Add(new ClassScript()
                         {
                             ActionID = actionid,
                             Index = i,
                             Style = item.Name,
                             Data = o.Data,
                             Param = o.Param,
-                        };
-                        Lay.Base.ListScript.Add(data5);
+                        });
                         break;
                     case Script.ScriptUrl o:
-                        var data6 = new ClassScript()
+                        Lay.Base.ListScript.Add(new ClassScript()
                         {
                             ActionID = actionid,
                             Index = i,
                             Style = item.Name,
                             Data = o.Data,
                             Param = o.Param,
-                        };
-                        Lay.Base.ListScript.Add(data6);
+                        });
                         break;
                     case Script.ScriptForm o:
-                        var data7 = new ClassScript()
+                        Lay.Base.ListScript.Add(new ClassScript()
                         {
                             ActionID = actionid,
                             Index = i,
@@ -908,19 +902,17 @@ namespace MousePlus
                             Data = o.Data,
                             Param = o.Param,
                             Way = o.Way,
-                        };
-                        Lay.Base.ListScript.Add(data7);
+                        });
                         break;
                     case Script.ScriptCmd o:
-                        var data8 = new ClassScript()
+                        Lay.Base.ListScript.Add(new ClassScript()
                         {
                             ActionID = actionid,
                             Index = i,
                             Style = item.Name,
                             Data = o.Data,
                             Param = o.Param,
-                        };
-                        Lay.Base.ListScript.Add(data8);
+                        });
                         break;
                 }
             }
