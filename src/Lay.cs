@@ -398,34 +398,31 @@ namespace MousePlus
         public static void DownloadFile
             (string URL, string filename, Action<long, long> CallBack = null)
         {
-            HttpWebResponse myrp = null;
-            Stream st = null, so = null;
+            HttpWebResponse response = null;
+            Stream stream = null, file = null;
             try
             {
 
-                HttpWebRequest Myrq = (HttpWebRequest)HttpWebRequest.Create(URL);
-                myrp = (HttpWebResponse)Myrq.GetResponse();
-                long totalBytes = myrp.ContentLength;
-                st = myrp.GetResponseStream();
-                so = new FileStream(filename, FileMode.Create);
+                HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(URL);
+                response = (HttpWebResponse)request.GetResponse();
+                long totalBytes = response.ContentLength;
+                stream = response.GetResponseStream();
+                file = new FileStream(filename, FileMode.Create);
                 long totalDownloadedByte = 0;
-                byte[] by = new byte[1024];
-                int osize = st.Read(by, 0, by.Length);
-                while (osize > 0)
+                byte[] buffer = new byte[1024];
+                int size = stream.Read(buffer, 0, buffer.Length);
+                while (size > 0)
                 {
-                    totalDownloadedByte = osize + totalDownloadedByte;
+                    totalDownloadedByte = size + totalDownloadedByte;
                     System.Windows.Forms.Application.DoEvents();
-                    so.Write(by, 0, osize);
+                    file.Write(buffer, 0, size);
                     if (CallBack != null)
                     {
                         CallBack(totalDownloadedByte, totalBytes);
                     }
 
-                    osize = st.Read(by, 0, by.Length);
+                    size = stream.Read(buffer, 0, buffer.Length);
                 }
-
-                so.Close();
-                st.Close();
             }
             catch (Exception e)
             {
@@ -433,9 +430,9 @@ namespace MousePlus
             }
             finally
             {
-                so?.Close();
-                st?.Close();
-                myrp?.Close();
+                file?.Close();
+                stream?.Close();
+                response?.Close();
             }
         }
 
